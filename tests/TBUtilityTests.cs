@@ -3,9 +3,6 @@ namespace Autodesk.Map.IM.ContextualTabHelper.Tests
     using System;
     using System.Linq;
     using Autodesk.AutoCAD.DatabaseServices;
-    using Autodesk.Map.IM.Data;
-    using Autodesk.Map.IM.Data.DAL;
-    using Autodesk.Map.IM.Data.DAL.Schema;
     using Autodesk.Map.IM.Forms;
     using Autodesk.Map.IM.GwsInterface;
     using Xunit;
@@ -16,63 +13,52 @@ namespace Autodesk.Map.IM.ContextualTabHelper.Tests
     /// </summary>
     public class TBUtilityTests
     {
-        private readonly TBConnection connection = new TBConnection("WATER");
-        private readonly Database drawing = new Database();
         private readonly Document document;
+        private readonly Database drawing;
 
         /// <summary>
-        /// A drawing with an embedded database, outside the maintenance workspace, and the open data-model
-        /// document of schema WATER: classes WW_PIPE and WW_VALVE over tables, WW_NETWORK over a view of them.
+        /// The example's session: schema WATER with WW_PIPE (FIDs 1, 2) and WW_VALVE (FID 3) over tables and
+        /// WW_NETWORK over a view of them, and pipe 2 selected through the view.
         /// </summary>
         public TBUtilityTests()
         {
-            connection.GetSchemaInfo().AddRange(new[] { new Table("WW_PIPE", false), new Table("WW_VALVE", false), new Table("WW_NETWORK", true) });
-            connection.FeatureClasses.AddRange(new[] { new FeatureClass("WW_PIPE", 1, 2), new FeatureClass("WW_VALVE", 3), new FeatureClass("WW_NETWORK") });
-            document = new Document("WATER", connection);
-            Application.Active = new Application { Workspace = new Workspace() };
-            Application.Active.Documents.Add(document);
-            CadApplication.DocumentManager.MdiActiveDocument = new AutoCAD.ApplicationServices.Document(drawing);
-            CadApplication.SetSystemVariable("DRAWINGCONTAINSEMBEDDEDDB", "1");
-            CadApplication.SetSystemVariable("WSCURRENT", "Planning");
+            Example.Program.OpenSession();
+            document = Application.Active.Documents[0];
+            drawing = CadApplication.DocumentManager.MdiActiveDocument.Database;
         }
 
-        private void Select(string featureClass, long fid)
+        private void SelectOnly(string featureClass, params long[] fids)
         {
-            drawing.Selection.Add(new GwsTopobaseFeatureInfo(connection, featureClass, fid));
+            drawing.Selection.Clear();
+            drawing.Selection.AddRange(fids.Select(fid => new GwsTopobaseFeatureInfo(document.Connection, featureClass, fid)));
         }
 
         [Fact]
         public void OneFeatureSelectedThroughAViewCountsUnderItsConcreteClass()
         {
-            Select("WW_NETWORK", 2);
-
             Assert.True(TBUtility.IsOnlyOneFeatureSelectedFrom("WW_PIPE"));
             Assert.True(TBUtility.IsOnlyOneFeatureSelectedFrom("WW_VALVE", "WW_PIPE"));
             Assert.False(TBUtility.IsOnlyOneFeatureSelectedFrom("WW_NETWORK"));
         }
 
         [Theory]
-        [InlineData("WW_VALVE", 3, "WW_VALVE")]
-        [InlineData("WW_NETWORK", 99, "WW_NETWORK")]
-        public void AFeatureOutsideAViewOrWithAnFIDNoClassHoldsKeepsItsOwnClass(string featureClass, long fid, string expected)
+        [InlineData("WW_VALVE", 3)]
+        [InlineData("WW_NETWORK", 99)]
+        public void AFeatureOutsideAViewOrWithAnFIDNoClassHoldsKeepsItsOwnClass(string featureClass, long fid)
         {
-            Select(featureClass, fid);
+            SelectOnly(featureClass, fid);
 
-            Assert.True(TBUtility.IsOnlyOneFeatureSelectedFrom(expected));
+            Assert.True(TBUtility.IsOnlyOneFeatureSelectedFrom(featureClass));
         }
 
         [Theory]
-        [InlineData(0, 0, false)]
-        [InlineData(2, 0, false)]
-        [InlineData(1, 1, true)]
-        [InlineData(1, 100, false)]
-        public void OnlyExactlyOneDataModelFeatureInAtMost100EntitiesCounts(int features, int otherEntities, bool expected)
+        [InlineData(new long[0], 0, false)]
+        [InlineData(new long[] { 1, 2 }, 0, false)]
+        [InlineData(new long[] { 1 }, 1, true)]
+        [InlineData(new long[] { 1 }, 100, false)]
+        public void OnlyExactlyOneDataModelFeatureInAtMost100EntitiesCounts(long[] pipes, int otherEntities, bool expected)
         {
-            foreach (var fid in Enumerable.Range(1, features))
-            {
-                Select("WW_PIPE", fid);
-            }
-
+            SelectOnly("WW_PIPE", pipes);
             drawing.Selection.AddRange(new GwsTopobaseFeatureInfo[otherEntities]);
 
             Assert.Equal(expected, TBUtility.IsOnlyOneFeatureSelectedFrom("WW_PIPE"));
@@ -81,7 +67,6 @@ namespace Autodesk.Map.IM.ContextualTabHelper.Tests
         [Fact]
         public void NoActiveApplicationSelectsNothing()
         {
-            Select("WW_PIPE", 1);
             Application.Active = null;
 
             Assert.False(TBUtility.IsOnlyOneFeatureSelectedFrom("WW_PIPE"));
