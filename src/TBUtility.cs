@@ -3,8 +3,6 @@ namespace Autodesk.Map.IM.ContextualTabHelper
     using System;
     using System.Collections.Generic;
     using JetBrains.Annotations;
-    using log4net;
-    using log4net.Repository.Hierarchy;
 
     using Autodesk.AutoCAD.EditorInput;
 
